@@ -62,7 +62,7 @@ namespace SupportLibrary
             // Only a Varwin.Wrapper or a GameObject can be resolved; any other component type
             // yields null.
             dynamic typeValue = value is Varwin.Wrapper wrapper ? wrapper.GetGameObject() : value is GameObject ? value : null;
-            if (!typeValue)
+            if (typeValue is null || !typeValue)
             {
                 return null;
             }
