@@ -203,7 +203,7 @@ namespace UnityEngine
             return Dot(axis, new Vector3(N.Vector3.Cross(from.V, to.V))) < 0f ? -angle : angle;
         }
 
-        public override string ToString() => $"({x:0.###}, {y:0.###}, {z:0.###})";
+        public override string ToString() => $"({x:0.####}, {y:0.####}, {z:0.####})";
     }
 
     public struct Quaternion
