@@ -9,12 +9,15 @@ using Varwin;
 using Varwin.Consts;
 using Varwin.PlatformAdapter;
 using static Host;
+using static System.Console;
 
-Console.WriteLine("J1 collisions only in the desktop editor");
+static void Say(string text) => WriteLine("  " + text);
+
+WriteLine("J1 collisions only in the desktop editor");
 var body = Object();
 var bodies = new[] { body.AddComponent<Rigidbody>(), Object(body.transform).AddComponent<Rigidbody>() };
 var detection = body.AddComponent<EditorOnlyCollisionDetection>();
-void Collisions(string when) => Console.WriteLine($"  {when}: {bodies[0].detectCollisions}, {bodies[1].detectCollisions}");
+void Collisions(string when) => Say($"{when}: {bodies[0].detectCollisions}, {bodies[1].detectCollisions}");
 Collisions("desktop edit mode");
 ProjectData.GameMode = GameMode.Preview;
 detection.OnSwitchMode(GameMode.Preview, GameMode.Edit);
@@ -23,13 +26,13 @@ ProjectData.GameMode = GameMode.Edit;
 detection.OnSwitchMode(GameMode.Edit, GameMode.Preview);
 Collisions("after switch back to Edit");
 
-Console.WriteLine("J2 valve wheel turned by a grabbing hand (2 turns)");
+WriteLine("J2 valve wheel turned by a grabbing hand (2 turns)");
 var events = new List<string>();
 var wheel = Wheel(2, events);
 var hand = Object();
 void Show(string when)
 {
-    Console.WriteLine($"  {when}: angle {wheel.CurrentWheelAngle:0.##}, value {wheel.CurrentValue:0.###}, events [{string.Join(" ", events)}], " +
+    Say($"{when}: angle {wheel.CurrentWheelAngle:0.##}, value {wheel.CurrentValue:0.###}, events [{string.Join(" ", events)}], " +
         $"visual {Degrees(wheel.ValveWheelVisual.rotation)} deg, kernel {wheel.WheelKernel.localPosition}, wheel {Degrees(wheel.transform.rotation)} deg");
     events.Clear();
 }
@@ -47,15 +50,15 @@ wheel.OnGrabEnd();
 Swing(hand, 0, 90);
 Show("released, hand moved on");
 
-Console.WriteLine("J3 valve wheel set from code");
+WriteLine("J3 valve wheel set from code");
 wheel.SetWheelState(0.625f);
 Show("SetWheelState(0.625)");
 wheel.CurrentValue = 1;
 Show("CurrentValue = 1");
 
-Console.WriteLine("J4 wait for an XR device");
+WriteLine("J4 wait for an XR device");
 void Wait(string what, XRNode node, float timeout) =>
-    Runner().StartCoroutine(XRUtils.WaitForNodePresence(node, found => Console.WriteLine($"  {what}: {found}"), timeout));
+    Runner().StartCoroutine(XRUtils.WaitForNodePresence(node, found => Say($"{what}: {found}"), timeout));
 ProjectData.PlatformMode = PlatformMode.Desktop;
 Wait("desktop, at once", XRNode.LeftHand, 1);
 ProjectData.PlatformMode = PlatformMode.Vr;
@@ -65,54 +68,49 @@ Frames(3);
 InputDevices.Connect(XRNode.RightHand);
 Frames(5);
 
-Console.WriteLine("J5 player rig look-ups");
+WriteLine("J5 player rig look-ups");
 var rig = Rig();
 var bone = HandMesh(rig.LeftHand.Transform);
-Console.WriteLine($"  nodes: left {XRUtils.GetNodeTransform(XRNode.LeftHand) == rig.LeftHand.Transform}, right {XRUtils.GetNodeTransform(XRNode.RightHand) == rig.RightHand.Transform}, " +
+Say($"nodes: left {XRUtils.GetNodeTransform(XRNode.LeftHand) == rig.LeftHand.Transform}, right {XRUtils.GetNodeTransform(XRNode.RightHand) == rig.RightHand.Transform}, " +
     $"head {XRUtils.GetNodeTransform(XRNode.Head) == rig.Head.Transform}, tracking reference {XRUtils.GetNodeTransform(XRNode.TrackingReference) == rig.Rig.Transform}");
 try { XRUtils.GetNodeTransform(XRNode.GameController); }
-catch (ArgumentOutOfRangeException e) { Console.WriteLine($"  GameController: {e.GetType().Name}"); }
-Console.WriteLine($"  left root bone is the mesh's: {XRUtils.GetHandRootBone(XRNode.LeftHand) == bone}; right root bone: {XRUtils.GetHandRootBone(XRNode.RightHand)?.ToString() ?? "null"}");
+catch (ArgumentOutOfRangeException e) { Say($"GameController: {e.GetType().Name}"); }
+Say($"left root bone is the mesh's: {XRUtils.GetHandRootBone(XRNode.LeftHand) == bone}; right root bone: {XRUtils.GetHandRootBone(XRNode.RightHand)?.ToString() ?? "null"}");
 
-Console.WriteLine("J6 wait for the hand objects");
+WriteLine("J6 wait for the hand objects");
 var meshDone = Start(XRUtils.WaitForHandNodeGameObjectPresence(XRNode.RightHand));
-Frames(2);
-Console.WriteLine($"  right hand mesh, none yet: done {meshDone()}");
-HandMesh(rig.RightHand.Transform);
-Frames(2);
-Console.WriteLine($"  right hand mesh added: done {meshDone()}");
 InputAdapter.Instance = null;
 var controllerDone = Start(XRUtils.WaitForHandNodeHandGameObjectPresence(XRNode.LeftHand));
-Frames(2);
-Console.WriteLine($"  left controller, no rig: done {controllerDone()}");
+void Done(string when) { Frames(2); Say($"{when}: right hand mesh wait done {meshDone()}, left controller wait done {controllerDone()}"); }
+Done("no mesh, no rig");
+HandMesh(rig.RightHand.Transform);
 rig = Rig();
 rig.LeftHand.Transform.gameObject.SetActive(false);
-Frames(2);
-Console.WriteLine($"  left controller inactive: done {controllerDone()}");
+Done("mesh added, rig with the left controller inactive");
 rig.LeftHand.Transform.gameObject.SetActive(true);
-Frames(2);
-Console.WriteLine($"  left controller active: done {controllerDone()}");
+Done("left controller active");
 try { Start(XRUtils.WaitForHandNodeHandGameObjectPresence(XRNode.Head)); }
-catch (ArgumentOutOfRangeException e) { Console.WriteLine($"  Head: {e.GetType().Name}"); }
+catch (ArgumentOutOfRangeException e) { Say($"Head: {e.GetType().Name}"); }
 
-Console.WriteLine("J7 is a value a list");
+WriteLine("J7 is a value a list");
 foreach (var value in new object[] { new[] { 1, 2 }, new List<int>(), "text", 5, null })
-    Console.WriteLine($"  {value?.GetType().Name ?? "null"}: {TypesUtils.IsObjectIsAList(value)}");
+    Say($"{value?.GetType().Name ?? "null"}: {TypesUtils.IsObjectIsAList(value)}");
 
-Console.WriteLine("J8 shuffle a list");
+WriteLine("J8 shuffle a list");
 var list = new List<int> { 1, 2, 3, 4, 5, 6, 7, 8 };
-Console.WriteLine($"  same instance {ReferenceEquals(list.Shuffle(), list)}: {string.Join(" ", list)}");
+Say($"same instance {ReferenceEquals(list.Shuffle(), list)}: {string.Join(" ", list)}");
 
-Console.WriteLine("J9 Unity object from a dynamic value");
+WriteLine("J9 Unity object from a dynamic value");
 var holder = Object();
 var rigidbody = holder.AddComponent<Rigidbody>();
 var wrapper = new Wrapper(holder);
 string Name(UnityEngine.Object found) => found == holder ? "the GameObject" : found == rigidbody ? "its Rigidbody" : found?.ToString() ?? "null";
-Console.WriteLine($"  null as Rigidbody: {Name(TypesUtils.GetComponentFromDynamic<Rigidbody>(null))}");
-Console.WriteLine($"  Rigidbody as Rigidbody: {Name(TypesUtils.GetComponentFromDynamic<Rigidbody>(rigidbody))}");
-Console.WriteLine($"  Wrapper as GameObject: {Name(TypesUtils.GetComponentFromDynamic<GameObject>(wrapper))}");
-Console.WriteLine($"  Wrapper as Rigidbody: {Name(TypesUtils.GetComponentFromDynamic<Rigidbody>(wrapper))}");
-Console.WriteLine($"  GameObject as Rigidbody: {Name(TypesUtils.GetComponentFromDynamic<Rigidbody>(holder))}");
-Console.WriteLine($"  GameObject as SkinnedMeshRenderer: {Name(TypesUtils.GetComponentFromDynamic<SkinnedMeshRenderer>(holder))}");
-Console.WriteLine($"  Rigidbody as Transform: {Name(TypesUtils.GetComponentFromDynamic<Transform>(rigidbody))}");
-Console.WriteLine($"  5 as Rigidbody: {Name(TypesUtils.GetComponentFromDynamic<Rigidbody>(5))}");
+void Resolve<T>(string what, object value) where T : UnityEngine.Object => Say($"{what}: {Name(TypesUtils.GetComponentFromDynamic<T>(value))}");
+Resolve<Rigidbody>("null as Rigidbody", null);
+Resolve<Rigidbody>("Rigidbody as Rigidbody", rigidbody);
+Resolve<GameObject>("Wrapper as GameObject", wrapper);
+Resolve<Rigidbody>("Wrapper as Rigidbody", wrapper);
+Resolve<Rigidbody>("GameObject as Rigidbody", holder);
+Resolve<SkinnedMeshRenderer>("GameObject as SkinnedMeshRenderer", holder);
+Resolve<Transform>("Rigidbody as Transform", rigidbody);
+Resolve<Rigidbody>("5 as Rigidbody", 5);

@@ -9,10 +9,7 @@ using N = System.Numerics;
 
 namespace UnityEngine
 {
-    public class Object
-    {
-        public static implicit operator bool(Object o) => !ReferenceEquals(o, null);
-    }
+    public class Object { public static implicit operator bool(Object o) => !ReferenceEquals(o, null); }
 
     public class Component : Object
     {
@@ -49,7 +46,6 @@ namespace UnityEngine
     {
         internal static readonly List<MonoBehaviour> Behaviours = new();
 
-        /// <summary>Sets Time.deltaTime, runs Update on active behaviours, then advances their coroutines.</summary>
         public static void Frame(float deltaTime)
         {
             Time.deltaTime = deltaTime;
@@ -60,7 +56,7 @@ namespace UnityEngine
                     if (!Step(routine)) behaviour.routines.Remove(routine);
         }
 
-        /// <summary>Runs a coroutine to its next wait; a yielded IEnumerator (WaitUntil too) is waited out first.</summary>
+        // Runs a coroutine to its next wait; a yielded IEnumerator (WaitUntil too) is waited out first.
         internal static bool Step(Stack<IEnumerator> stack)
         {
             while (stack.Count > 0)
@@ -114,7 +110,7 @@ namespace UnityEngine
         public T[] GetComponentsInChildren<T>() => All().OfType<T>().ToArray();
     }
 
-    /// <summary>Position and rotation, local to the parent; scale is always one.</summary>
+    // Scale is always one; setting the parent keeps the local position and rotation.
     public class Transform : Component
     {
         internal readonly List<Transform> children = new();
@@ -122,7 +118,6 @@ namespace UnityEngine
         public Vector3 localPosition { get; set; }
         public Quaternion localRotation { get; set; } = Quaternion.identity;
 
-        /// <summary>Reparents keeping the local position and rotation.</summary>
         public Transform parent
         {
             get => _parent;
@@ -144,22 +139,12 @@ namespace UnityEngine
         public Vector3 TransformPoint(Vector3 point) => position + rotation * point;
     }
 
-    public class Rigidbody : Component
-    {
-        public bool detectCollisions { get; set; } = true;
-    }
+    public class Rigidbody : Component { public bool detectCollisions { get; set; } = true; }
 
-    public class SkinnedMeshRenderer : Component
-    {
-        public Transform rootBone { get; set; }
-    }
+    public class SkinnedMeshRenderer : Component { public Transform rootBone { get; set; } }
 
-    public static class Time
-    {
-        public static float deltaTime { get; internal set; }
-    }
+    public static class Time { public static float deltaTime { get; internal set; } }
 
-    /// <summary>Keeps its coroutine waiting until the predicate is true.</summary>
     public sealed class WaitUntil : IEnumerator
     {
         private readonly Func<bool> _predicate;
@@ -169,10 +154,7 @@ namespace UnityEngine
         public void Reset() { }
     }
 
-    public static class Mathf
-    {
-        public static float Clamp(float value, float min, float max) => value < min ? min : value > max ? max : value;
-    }
+    public static class Mathf { public static float Clamp(float value, float min, float max) => Math.Max(min, Math.Min(max, value)); }
 
     public struct Vector3
     {
@@ -186,15 +168,9 @@ namespace UnityEngine
         public static Vector3 operator *(Vector3 a, float d) => new(a.V * d);
         public float magnitude => V.Length();
         public Vector3 normalized => magnitude > 1e-5f ? new(V / magnitude) : default;
-        public static float Dot(Vector3 a, Vector3 b) => N.Vector3.Dot(a.V, b.V);
+        private static float Dot(Vector3 a, Vector3 b) => N.Vector3.Dot(a.V, b.V);
+        public static Vector3 ProjectOnPlane(Vector3 vector, Vector3 normal) => vector - normal * (Dot(vector, normal) / Dot(normal, normal));
 
-        public static Vector3 ProjectOnPlane(Vector3 vector, Vector3 planeNormal)
-        {
-            var square = Dot(planeNormal, planeNormal);
-            return square < 1e-12f ? vector : vector - planeNormal * (Dot(vector, planeNormal) / square);
-        }
-
-        /// <summary>Angle in degrees from one vector to the other, negative when clockwise seen along the axis.</summary>
         public static float SignedAngle(Vector3 from, Vector3 to, Vector3 axis)
         {
             var lengths = from.magnitude * to.magnitude;
@@ -239,14 +215,11 @@ namespace UnityEngine.Events
 
 namespace UnityEngine.XR
 {
-    public enum XRNode { LeftEye, RightEye, CenterEye, Head, LeftHand, RightHand, GameController, TrackingReference, HardwareTracker }
+    public enum XRNode { Head, LeftHand, RightHand, GameController, TrackingReference }
 
-    public struct InputDevice
-    {
-        public bool isValid { get; internal set; }
-    }
+    public struct InputDevice { public bool isValid { get; internal set; } }
 
-    /// <summary>No device is connected until the host connects one at its node.</summary>
+    // No device is connected until the host connects one at its node.
     public static class InputDevices
     {
         private static readonly HashSet<XRNode> Connected = new();

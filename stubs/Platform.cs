@@ -25,28 +25,14 @@ namespace Varwin
 
 namespace Varwin.Public
 {
-    /// <summary>Told by the platform when the game mode changes.</summary>
-    public interface ISwitchModeSubscriber
-    {
-        void OnSwitchMode(GameMode newMode, GameMode oldMode);
-    }
+    // Calls the platform makes: on a mode switch, when a hand grabs the object and when it lets go.
+    public interface ISwitchModeSubscriber { void OnSwitchMode(GameMode newMode, GameMode oldMode); }
 
-    /// <summary>Told by the platform when a hand grabs the object.</summary>
-    public interface IGrabStartAware
-    {
-        void OnGrabStart(Consts.GrabingContext context);
-    }
+    public interface IGrabStartAware { void OnGrabStart(Consts.GrabingContext context); }
 
-    /// <summary>Told by the platform when the hand lets go.</summary>
-    public interface IGrabEndAware
-    {
-        void OnGrabEnd();
-    }
+    public interface IGrabEndAware { void OnGrabEnd(); }
 
-    /// <summary>Marks an object that takes the player's input.</summary>
-    public interface IVarwinInputAware
-    {
-    }
+    public interface IVarwinInputAware { }
 }
 
 namespace Varwin.Consts
@@ -67,21 +53,9 @@ namespace Varwin.PlatformAdapter
         public PlayerController PlayerController { get; set; }
     }
 
-    public class PlayerController
-    {
-        public PlayerNodes Nodes { get; set; }
-    }
+    public class PlayerController { public PlayerNodes Nodes { get; set; } }
 
-    public class PlayerNodes
-    {
-        public ControllerNode LeftHand { get; set; }
-        public ControllerNode RightHand { get; set; }
-        public ControllerNode Head { get; set; }
-        public ControllerNode Rig { get; set; }
-    }
+    public class PlayerNodes { public ControllerNode LeftHand, RightHand, Head, Rig; }
 
-    public class ControllerNode
-    {
-        public Transform Transform { get; set; }
-    }
+    public class ControllerNode { public Transform Transform { get; set; } }
 }
