@@ -72,6 +72,15 @@ public static class Host
         return wheel;
     }
 
+    /// <summary>The platform's grab: a hand at angle 0 takes hold of the wheel.</summary>
+    public static GameObject Grab(ValveWheelBehaviour wheel, GameObject hand = null)
+    {
+        hand ??= Object();
+        Swing(hand, 0);
+        wheel.OnGrabStart(new Varwin.Consts.GrabingContext { GameObject = hand });
+        return hand;
+    }
+
     /// <summary>Moves the hand round the wheel's axis to each angle, a frame at each.</summary>
     public static void Swing(GameObject hand, params float[] degrees)
     {

@@ -6,7 +6,6 @@ using SupportLibrary.Physics;
 using UnityEngine;
 using UnityEngine.XR;
 using Varwin;
-using Varwin.Consts;
 using Varwin.PlatformAdapter;
 using static Host;
 using static System.Console;
@@ -29,15 +28,13 @@ Collisions("after switch back to Edit");
 WriteLine("J2 valve wheel turned by a grabbing hand (2 turns)");
 var events = new List<string>();
 var wheel = Wheel(2, events);
-var hand = Object();
 void Show(string when)
 {
     Say($"{when}: angle {wheel.CurrentWheelAngle:0.##}, value {wheel.CurrentValue:0.###}, events [{string.Join(" ", events)}], " +
         $"visual {Degrees(wheel.ValveWheelVisual.rotation)} deg, kernel {wheel.WheelKernel.localPosition}, wheel {Degrees(wheel.transform.rotation)} deg");
     events.Clear();
 }
-Swing(hand, 0);
-wheel.OnGrabStart(new GrabingContext { GameObject = hand });
+var hand = Grab(wheel);
 Swing(hand, 30, 60, 90);
 Show("hand swung 90 deg");
 Swing(hand, 30, -30, -60);

@@ -7,7 +7,6 @@ using SupportLibrary.Physics;
 using UnityEngine;
 using UnityEngine.XR;
 using Varwin;
-using Varwin.Consts;
 using Varwin.PlatformAdapter;
 using Xunit;
 using static Host;
@@ -37,9 +36,7 @@ public class JobTests
     {
         var events = new List<string>();
         var wheel = Wheel(2, events);
-        var hand = Object();
-        Swing(hand, 0);
-        wheel.OnGrabStart(new GrabingContext { GameObject = hand });
+        var hand = Grab(wheel);
         Swing(hand, 45, 90);
         Assert.Equal(90, wheel.CurrentWheelAngle, 2);
         Assert.Equal(new[] { "0.063", "0.125" }, events);
@@ -56,9 +53,7 @@ public class JobTests
     {
         var events = new List<string>();
         var wheel = Wheel(1, events);
-        var hand = Object();
-        Swing(hand, 0);
-        wheel.OnGrabStart(new GrabingContext { GameObject = hand });
+        var hand = Grab(wheel);
         Swing(hand, -30);
         Assert.Equal((0f, "left"), (wheel.CurrentWheelAngle, events[0]));
         wheel.SetWheelState(1);
@@ -66,7 +61,7 @@ public class JobTests
         Swing(hand, 0);
         Assert.Equal((360f, "right"), (wheel.CurrentWheelAngle, events[0]));
         var free = Wheel(0, events);
-        free.OnGrabStart(new GrabingContext { GameObject = hand });
+        Grab(free, hand);
         Swing(hand, -30);
         Assert.Equal(-30, free.CurrentWheelAngle, 2);
     }
