@@ -106,9 +106,8 @@ namespace SupportLibrary
 		private void Awake()
 		{
 			_thisTransform = transform;
-			// WheelKernel must be assigned before Awake; the kernel offset is measured from this
-			// start position.
-			_kernelStartLocalPosition = WheelKernel.localPosition;
+			// The kernel offset is measured from this start position; the kernel is optional.
+			_kernelStartLocalPosition = WheelKernel ? WheelKernel.localPosition : default;
 			Reset();
 		}
 
@@ -247,7 +246,7 @@ namespace SupportLibrary
 			{
 				// Kernel travel is KernelStep per full turn, e.g. 3 turns at 0.01 moves 0.03 at
 				// full value.
-				WheelKernel.localPosition = _kernelStartLocalPosition + KernelAxis * (CurrentValue * KernelStep * NumberOfTurns);
+				WheelKernel.localPosition = _kernelStartLocalPosition + KernelAxis * (CurrentWheelAngle / 360f * KernelStep);
 			}
 		}
 	}
