@@ -63,7 +63,8 @@ public class JobTests
         var free = Wheel(0, events);
         Grab(free, hand);
         Swing(hand, -30);
-        Assert.Equal((-30f, -0.00083f), (MathF.Round(free.CurrentWheelAngle, 2), MathF.Round(free.WheelKernel.localPosition.y, 5)));
+        Assert.Equal(-30, free.CurrentWheelAngle, 2);
+        Assert.Equal(-0.00083f, free.WheelKernel.localPosition.y, 5);
         var noKernel = Object(active: false).AddComponent<ValveWheelBehaviour>();
         noKernel.ValveWheelVisual = Object().transform;
         noKernel.ValveWheelVisual.position = new Vector3(0, 1, 0);
