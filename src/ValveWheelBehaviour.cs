@@ -32,12 +32,12 @@ namespace SupportLibrary
 		public Transform WheelKernel;
 
 		/// <summary>
-		/// Axis for ValveWheelKernel translation
+		/// Axis for <see cref="WheelKernel"/> translation
 		/// </summary>
 		public Vector3 KernelAxis;
 
 		/// <summary>
-		/// Translation step for ValveWheelKernel
+		/// Translation step for <see cref="WheelKernel"/>
 		/// </summary>
 		public float KernelStep = 0.01f;
 
@@ -132,10 +132,10 @@ namespace SupportLibrary
 			// hand positions.
 			var axis = (ValveWheelVisual.TransformPoint(Axis) - visualPosition).normalized;
 
-			var projecttedFrom = Vector3.ProjectOnPlane(from, axis);
+			var projectedFrom = Vector3.ProjectOnPlane(from, axis);
 			var projectedTo = Vector3.ProjectOnPlane(to, axis);
 
-			var direction = Vector3.SignedAngle(projecttedFrom, projectedTo, axis);
+			var direction = Vector3.SignedAngle(projectedFrom, projectedTo, axis);
 			var wheelAngle = CurrentWheelAngle + direction;
 
 			var maxAngle = GetMaximalAngle();
@@ -158,8 +158,8 @@ namespace SupportLibrary
 				OnReachedRight?.Invoke();
 			}
 
-			// Equals wheelAngle / maxAngle, e.g. 360 of 720 gives 0.5.
-			OnValueChanged?.Invoke(1f / (maxAngle / wheelAngle));
+			// E.g. 360 of 720 gives 0.5.
+			OnValueChanged?.Invoke(wheelAngle / maxAngle);
 
 			// The edge checks above compare against the new angle before it is stored.
 			CurrentWheelAngle = wheelAngle;
@@ -204,7 +204,7 @@ namespace SupportLibrary
 		}
 
 		/// <summary>
-		/// Reset wheel transfoms
+		/// Reset wheel transforms
 		/// </summary>
 		private void Reset()
 		{
