@@ -44,7 +44,7 @@ namespace SupportLibrary
         {
             // Any node other than the two hands, head and tracking reference throws rather than
             // returning null.
-            var transform = node switch
+            return node switch
             {
                 XRNode.LeftHand => InputAdapter.Instance.PlayerController.Nodes.LeftHand.Transform,
                 XRNode.RightHand => InputAdapter.Instance.PlayerController.Nodes.RightHand.Transform,
@@ -52,8 +52,6 @@ namespace SupportLibrary
                 XRNode.TrackingReference => InputAdapter.Instance.PlayerController.Nodes.Rig.Transform,
                 _ => throw new ArgumentOutOfRangeException()
             };
-
-            return transform;
         }
 
         public static Transform GetHandRootBone(XRNode hand)
@@ -85,14 +83,12 @@ namespace SupportLibrary
             // Waits for the player rig first, because GetNodeTransform dereferences these nodes
             // without null checks.
             yield return new WaitUntil(() => InputAdapter.Instance?.PlayerController?.Nodes != null);
-            var isControllerActive = hand switch
+            yield return hand switch
             {
                 XRNode.LeftHand => new WaitUntil(() => IsControllerGameObjectActive(XRNode.LeftHand)),
                 XRNode.RightHand => new WaitUntil(() => IsControllerGameObjectActive(XRNode.RightHand)),
                 _ => throw new ArgumentOutOfRangeException(nameof(hand), hand, null)
             };
-
-            yield return isControllerActive;
         }
 
         private static bool IsControllerGameObjectActive(XRNode hand)
@@ -107,14 +103,12 @@ namespace SupportLibrary
             var leftControllerGameObject = GetNodeTransform(XRNode.LeftHand)?.gameObject;
             var rightControllerGameObject = GetNodeTransform(XRNode.RightHand)?.gameObject;
             
-            var controllerGameObject = hand switch
+            return hand switch
             {
                 XRNode.LeftHand => leftControllerGameObject ? leftControllerGameObject.activeInHierarchy: false,
                 XRNode.RightHand => rightControllerGameObject ? rightControllerGameObject.activeInHierarchy : false,
                 _ => false
             };
-
-            return controllerGameObject;
         }
     }
 }
