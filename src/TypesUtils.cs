@@ -61,13 +61,13 @@ namespace SupportLibrary
 
             // Only a Varwin.Wrapper or a GameObject can be resolved; any other component type
             // yields null.
-            dynamic typeValue = value is Varwin.Wrapper wrapper ? wrapper.GetGameObject() : value is GameObject ? value : null;
-            if (typeValue is null || !typeValue)
+            dynamic gameObject = value is Varwin.Wrapper wrapper ? wrapper.GetGameObject() : value is GameObject ? value : null;
+            if (gameObject is null || !gameObject)
             {
                 return null;
             }
 
-            return typeof(T) == typeof(GameObject) ? typeValue : typeValue.GetComponent<T>();
+            return typeof(T) == typeof(GameObject) ? gameObject : gameObject.GetComponent<T>();
         }
     }
 }
